@@ -352,8 +352,9 @@ internal class Core
     private static void MakeShortcut(string dir, string dest)
     {
         Directory.CreateDirectory(dir);
-        var shellType = Type.GetTypeFromProgID("WScript.Shell");
-        dynamic shell = Activator.CreateInstance(shellType);
+        // CreateObject does the same COM activation as GetTypeFromProgID, and on Mono finds a class
+        // with this ProgId beside the exe.
+        dynamic shell = Microsoft.VisualBasic.Interaction.CreateObject("WScript.Shell");
         // The old-branded shortcut is removed so only ZBZAI.lnk remains.
         try { File.Delete(Path.Combine(dir, "ZAI.lnk")); } catch {}
         var lnk = shell.CreateShortcut(Path.Combine(dir, "ZBZAI.lnk"));

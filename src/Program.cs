@@ -55,7 +55,7 @@ static class Program
                     progress(100, "migrated: " + (Core.Migrated ?? "none"));
                     // Setting this variable to any value, even empty, suppresses the launch after
                     // a silent install.
-                    if (Environment.GetEnvironmentVariable("VELNONIX_SETUP_NOSTART") == null)
+                    if (Environment.GetEnvironmentVariable("ZBZAI_SETUP_NOSTART") == null)
                         Core.Launch(target);
                     Core.Cleanup();
                 }
@@ -79,7 +79,7 @@ static class Program
         {
             progress(0, "ERROR " + ex.Message);
             // Silent runs report failure only through the log and exit code 1.
-            if (!silent) MessageBox.Show(ex.Message, "VELNONIX Setup", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            if (!silent) MessageBox.Show(ex.Message, "ZBZAI Setup", MessageBoxButtons.OK, MessageBoxIcon.Error);
             return 1;
         }
     }
