@@ -208,6 +208,7 @@ internal class Core
                 }
             }
             catch {}
+            finally { p.Dispose(); }
         }
     }
 
@@ -417,8 +418,10 @@ internal class Core
             // Junctions and symlinks are not followed, which keeps the walk from looping or
             // leaving the probe roots.
             if ((File.GetAttributes(dir) & FileAttributes.ReparsePoint) != 0) return;
-            // Anything under dest is skipped so the new install's own data is never chosen.
-            if (dir.StartsWith(dest, StringComparison.OrdinalIgnoreCase)) return;
+            // Anything under dest is skipped so the new install's own data is never chosen. The
+            // trailing separators stop a sibling such as ZBZAI2 from counting as under ZBZAI.
+            if ((dir + Path.DirectorySeparatorChar).StartsWith(dest.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar,
+                                                              StringComparison.OrdinalIgnoreCase)) return;
             // zbzai.db is preferred, and zai.db is the fallback for old-branded installs.
             string db = File.Exists(Path.Combine(dir, "zbzai.db")) ? Path.Combine(dir, "zbzai.db") : Path.Combine(dir, "zai.db");
             // A match needs a folder named data, a database in it, and an install in its parent.

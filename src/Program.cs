@@ -38,9 +38,9 @@ static class Program
                     // With no earlier install found, the folder this program runs from is treated
                     // as the install to remove.
                     var existing = Core.ExistingDir() ?? Path.GetDirectoryName(Core.Self);
-                    var purge = !args.Any(a => a.Equals("/purge", StringComparison.OrdinalIgnoreCase));
-                    Core.Uninstall(existing, purge, progress);
-                    Core.RemoveSelfLater(existing, purge);
+                    var keepData = !args.Any(a => a.Equals("/purge", StringComparison.OrdinalIgnoreCase));
+                    Core.Uninstall(existing, keepData, progress);
+                    Core.RemoveSelfLater(existing, keepData);
                 }
                 else
                 {

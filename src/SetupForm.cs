@@ -107,8 +107,8 @@ class SetupForm : Form
         var tr = new RectangleF(124, 22, 300, 44);
         using (var titleF = Theme.F(24, FontStyle.Bold))
         using (var tb = Theme.GoldBrush(tr)) g.DrawString("ZBZAI™", titleF, tb, tr.X, tr.Y);
-        TextRenderer.DrawText(g, "Your own AI on your own network", Theme.F(10), new Point(128, 66), Theme.Ink2);
-        TextRenderer.DrawText(g, "Version 2.0.21  ·  Copyright © PridaRo", Theme.F(8.5f), new Point(128, 86), Theme.Ink3);
+        using (var subF = Theme.F(10)) TextRenderer.DrawText(g, "Your own AI on your own network", subF, new Point(128, 66), Theme.Ink2);
+        using (var smallF = Theme.F(8.5f)) TextRenderer.DrawText(g, "Version 2.0.21  ·  Copyright © PridaRo", smallF, new Point(128, 86), Theme.Ink3);
 
         // The step names must line up one-to-one with page numbers, because the current page is
         // used to index this list.
@@ -116,11 +116,12 @@ class SetupForm : Form
         int x = ClientSize.Width - 40;
         // The list is laid out right to left from the right margin. Each step takes its text
         // width, plus 18 pixels for its dot, plus 6 pixels of spacing.
+        using (var stepF = Theme.F(8.5f, FontStyle.Bold))
         for (int i = steps.Length - 1; i >= 0; i--)
         {
-            var sz = TextRenderer.MeasureText(steps[i], Theme.F(8.5f, FontStyle.Bold));
+            var sz = TextRenderer.MeasureText(steps[i], stepF);
             x -= sz.Width;
-            TextRenderer.DrawText(g, steps[i], Theme.F(8.5f, FontStyle.Bold), new Point(x, 48),
+            TextRenderer.DrawText(g, steps[i], stepF, new Point(x, 48),
                 i == page ? Theme.Gold : i < page ? Theme.Ink2 : Theme.Ink3);
             x -= 18;
             using (var db = new SolidBrush(i <= page ? Theme.Gold : Theme.Line))
@@ -328,7 +329,7 @@ class SetupForm : Form
         var b = new GoldButton("OK", true) { Location = new Point(412, 368) };
         b.Click += (s, e) => f.Close();
         f.Controls.Add(tb); f.Controls.Add(b);
-        f.ShowDialog(this);
+        using (f) f.ShowDialog(this);
     }
 
     /// <summary>
