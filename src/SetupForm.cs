@@ -108,7 +108,7 @@ class SetupForm : Form
         using (var titleF = Theme.F(24, FontStyle.Bold))
         using (var tb = Theme.GoldBrush(tr)) g.DrawString("ZBZAI™", titleF, tb, tr.X, tr.Y);
         using (var subF = Theme.F(10)) TextRenderer.DrawText(g, "Your own AI on your own network", subF, new Point(128, 66), Theme.Ink2);
-        using (var smallF = Theme.F(8.5f)) TextRenderer.DrawText(g, "Version 2.0.21  ·  Copyright © PridaRo", smallF, new Point(128, 86), Theme.Ink3);
+        using (var smallF = Theme.F(8.5f)) TextRenderer.DrawText(g, "Version " + Core.Version + "  ·  Copyright © PridaRo", smallF, new Point(128, 86), Theme.Ink3);
 
         // The step names must line up one-to-one with page numbers, because the current page is
         // used to index this list.
@@ -160,7 +160,7 @@ class SetupForm : Form
         if (page == 0)
         {
             bool upd = existing != null;
-            string h = !upd ? "Install ZBZAI 2.0.21" : existingVer == "2.0.21" ? "Repair ZBZAI 2.0.21" : "Update ZBZAI " + (existingVer ?? "") + "  →  2.0.21";
+            string h = !upd ? "Install ZBZAI " + Core.Version : existingVer == Core.Version ? "Repair ZBZAI " + Core.Version : "Update ZBZAI " + (existingVer ?? "") + "  →  " + Core.Version;
             L(h, 20, FontStyle.Bold, Theme.Ink, 0, 40);
             L((upd ? "ZBZAI is already on this PC. Setup replaces its program files and keeps everything ZBZAI has "
                 + "learned: knowledge, chats, formats, coworkers, pictures and backups." :
@@ -175,7 +175,7 @@ class SetupForm : Form
             lic.LinkClicked += (s, e) => ShowLicense();
             body.Controls.Add(lic);
             accept.CheckedChanged += (s, e) => next.Enabled = accept.Checked;
-            next.Text = upd ? (existingVer == "2.0.21" ? "Repair" : "Update") : "Next";
+            next.Text = upd ? (existingVer == Core.Version ? "Repair" : "Update") : "Next";
         }
         else if (page == 1)
         {
@@ -230,7 +230,7 @@ class SetupForm : Form
             if (failed) return;
             L(existing != null ? "ZBZAI is updated" : "ZBZAI is ready", 20, FontStyle.Bold, Theme.Ink, 0, 40);
             string info = existing != null
-                ? "Version 2.0.21 is installed, and everything ZBZAI learned is just as it was."
+                ? "Version " + Core.Version + " is installed, and everything ZBZAI learned is just as it was."
                 : "Find ZBZAI on your desktop and in the Start menu. When it starts, it shows the address everyone on your network can open, and your admin PIN.";
             if (Core.Migrated != null) info += "\n\nBrought over what your earlier ZBZAI learned, from " + Core.Migrated + ". That folder is untouched; delete it when you are happy.";
             L(info, 10.5f, FontStyle.Regular, Theme.Ink2, 50, 110);
@@ -305,9 +305,9 @@ class SetupForm : Form
         try { if (!Path.IsPathRooted(dest)) { ok = false; msg = "Choose a full folder path, like D:\\ZBZAI."; } }
         catch { ok = false; msg = "That folder name is not valid."; }
         long free = ok ? Core.FreeBytes(dest) : -1;
-        // 62914560 bytes is 60 MB (60 × 1024 × 1024), matching the size the page shows. A negative
-        // free value means it is unknown and does not block.
-        if (ok && free >= 0 && free < 62914560L) { ok = false; msg = "Not enough free space on that drive."; }
+        // NeededBytes is the 60 MB the page shows. A negative free value means it is unknown and
+        // does not block.
+        if (ok && free >= 0 && free < Core.NeededBytes) { ok = false; msg = "Not enough free space on that drive."; }
         // This only warns. ok stays true, so Next stays enabled, and the gold colour marks the
         // message as a warning rather than an error.
         if (ok && dest.IndexOf(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), StringComparison.OrdinalIgnoreCase) == 0)
