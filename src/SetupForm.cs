@@ -41,7 +41,7 @@ class SetupForm : Form
         int n = uninstall ? 3 : 4;
         for (int i = 0; i < n; i++)
         {
-            Show(i); Application.DoEvents();
+            ShowPage(i); Application.DoEvents();
             // The progress page is shown with a fixed bar value and status line, so the picture
             // has something in it.
             if (bar != null) { bar.Value = 64; status.Text = "Installing ZBZAI's built-in Python ..."; }
@@ -72,7 +72,7 @@ class SetupForm : Form
         FormBorderStyle = FormBorderStyle.FixedSingle; MaximizeBox = false;
         StartPosition = FormStartPosition.CenterScreen; AutoScaleMode = AutoScaleMode.None;
         MinimizeBox = true; ClientSize = new Size(760, 520);
-        BackColor = Theme.Bg; ForeColor = Theme.Ink; Font = Theme.F(10);
+        BackColor = Theme.Bg; ForeColor = Theme.Ink; Font = Theme.Font(10);
         DoubleBuffered = true;
 
         body = new Panel { Location = new Point(40, 132), Size = new Size(680, 300), BackColor = Theme.Bg };
@@ -81,12 +81,12 @@ class SetupForm : Form
         back = new GoldButton("Back", false) { Location = new Point(448, 456) };
         next = new GoldButton("Next", true) { Location = new Point(588, 456) };
         cancel.Click += (s, e) => { if (!working) Close(); };
-        back.Click += (s, e) => { if (!working && page > 0) Show(page - 1); };
+        back.Click += (s, e) => { if (!working && page > 0) ShowPage(page - 1); };
         next.Click += (s, e) => Next();
         Controls.AddRange(new Control[] { cancel, back, next });
         // With no accept button, pressing Enter in the path box does not start the install.
         AcceptButton = null;
-        Show(0);
+        ShowPage(0);
     }
 
     protected override void OnPaint(PaintEventArgs e)
@@ -105,10 +105,10 @@ class SetupForm : Form
         }
         if (logo != null) g.DrawImage(logo, new Rectangle(40, 22, 68, 68));
         var tr = new RectangleF(124, 22, 300, 44);
-        using (var titleF = Theme.F(24, FontStyle.Bold))
+        using (var titleF = Theme.Font(24, FontStyle.Bold))
         using (var tb = Theme.GoldBrush(tr)) g.DrawString("ZBZAI™", titleF, tb, tr.X, tr.Y);
-        using (var subF = Theme.F(10)) TextRenderer.DrawText(g, "Your own AI on your own network", subF, new Point(128, 66), Theme.Ink2);
-        using (var smallF = Theme.F(8.5f)) TextRenderer.DrawText(g, "Version " + Core.Version + "  ·  Copyright © PridaRo", smallF, new Point(128, 86), Theme.Ink3);
+        using (var subF = Theme.Font(10)) TextRenderer.DrawText(g, "Your own AI on your own network", subF, new Point(128, 66), Theme.Ink2);
+        using (var smallF = Theme.Font(8.5f)) TextRenderer.DrawText(g, "Version " + Core.Version + "  ·  Copyright © PridaRo", smallF, new Point(128, 86), Theme.Ink3);
 
         // The step names must line up one-to-one with page numbers, because the current page is
         // used to index this list.
@@ -116,7 +116,7 @@ class SetupForm : Form
         int x = ClientSize.Width - 40;
         // The list is laid out right to left from the right margin. Each step takes its text
         // width, plus 18 pixels for its dot, plus 6 pixels of spacing.
-        using (var stepF = Theme.F(8.5f, FontStyle.Bold))
+        using (var stepF = Theme.Font(8.5f, FontStyle.Bold))
         for (int i = steps.Length - 1; i >= 0; i--)
         {
             var sz = TextRenderer.MeasureText(steps[i], stepF);
@@ -131,13 +131,13 @@ class SetupForm : Form
         base.OnPaint(e);
     }
 
-    Label L(string text, float size, FontStyle st, Color c, int y, int h)
+    Label AddLabel(string text, float size, FontStyle st, Color c, int y, int h)
     {
-        var l = new Label { Text = text, Font = Theme.F(size, st), ForeColor = c, BackColor = Theme.Bg,
+        var l = new Label { Text = text, Font = Theme.Font(size, st), ForeColor = c, BackColor = Theme.Bg,
             Location = new Point(0, y), Size = new Size(680, h), AutoSize = false };
         body.Controls.Add(l); return l;
     }
-    CheckBox C(string text, bool on, int x, int y, int w)
+    CheckBox AddCheckBox(string text, bool on, int x, int y, int w)
     {
         var cb = new CheckBox { Text = text, Checked = on, ForeColor = Theme.Ink, BackColor = Theme.Bg,
             Location = new Point(x, y), Size = new Size(w, 26), FlatStyle = FlatStyle.Flat, Cursor = Cursors.Hand };
@@ -145,7 +145,7 @@ class SetupForm : Form
         body.Controls.Add(cb); return cb;
     }
 
-    void Show(int p)
+    void ShowPage(int p)
     {
         // Every page rebuilds its controls from scratch. Fields such as accept and launch keep
         // pointing at the removed controls until they are replaced.
@@ -160,16 +160,16 @@ class SetupForm : Form
         if (page == 0)
         {
             bool upd = existing != null;
-            string h = !upd ? "Install ZBZAI " + Core.Version : existingVer == Core.Version ? "Repair ZBZAI " + Core.Version : "Update ZBZAI " + (existingVer ?? "") + "  →  " + Core.Version;
-            L(h, 20, FontStyle.Bold, Theme.Ink, 0, 40);
-            L((upd ? "ZBZAI is already on this PC. Setup replaces its program files and keeps everything ZBZAI has "
+            string heading = !upd ? "Install ZBZAI " + Core.Version : existingVer == Core.Version ? "Repair ZBZAI " + Core.Version : "Update ZBZAI " + (existingVer ?? "") + "  →  " + Core.Version;
+            AddLabel(heading, 20, FontStyle.Bold, Theme.Ink, 0, 40);
+            AddLabel((upd ? "ZBZAI is already on this PC. Setup replaces its program files and keeps everything ZBZAI has "
                 + "learned: knowledge, chats, formats, coworkers, pictures and backups." :
                 "A private AI for your whole network: chat, Studio for documents, pictures and songs, coworkers for office work, "
                 + "and a knowledge vault that grows every day. Python is built in, nothing else to install."), 10.5f, FontStyle.Regular, Theme.Ink2, 48, 66);
-            L(upd ? "✓  Your data folder is never touched\n✓  ZBZAI closes for a moment and starts again\n✓  Takes a few seconds"
+            AddLabel(upd ? "✓  Your data folder is never touched\n✓  ZBZAI closes for a moment and starts again\n✓  Takes a few seconds"
                   : "✓  No administrator rights needed\n✓  Choose where to install, on any drive\n✓  Brings over what an earlier ZBZAI on this PC learned",
                 10.5f, FontStyle.Regular, Theme.Gold, 124, 84);
-            accept = C("I accept the ZBZAI licence", true, 0, 224, 230);
+            accept = AddCheckBox("I accept the ZBZAI licence", true, 0, 224, 230);
             var lic = new LinkLabel { Text = "Read the licence", Location = new Point(240, 228), AutoSize = true,
                 LinkColor = Theme.Gold, ActiveLinkColor = Theme.GoldLight, BackColor = Theme.Bg };
             lic.LinkClicked += (s, e) => ShowLicense();
@@ -180,8 +180,8 @@ class SetupForm : Form
         else if (page == 1)
         {
             back.Visible = true; next.Text = "Install";
-            L("Where should ZBZAI live?", 16, FontStyle.Bold, Theme.Ink, 0, 32);
-            L("Pick a drive, or browse to any folder. ZBZAI needs about 60 MB, plus room for what it learns.", 10, FontStyle.Regular, Theme.Ink2, 36, 24);
+            AddLabel("Where should ZBZAI live?", 16, FontStyle.Bold, Theme.Ink, 0, 32);
+            AddLabel("Pick a drive, or browse to any folder. ZBZAI needs about 60 MB, plus room for what it learns.", 10, FontStyle.Regular, Theme.Ink2, 36, 24);
             drives = new FlowLayoutPanel { Location = new Point(0, 66), Size = new Size(680, 84), BackColor = Theme.Bg, WrapContents = false, AutoScroll = true };
             foreach (var d in DriveInfo.GetDrives())
             {
@@ -195,31 +195,31 @@ class SetupForm : Form
             }
             body.Controls.Add(drives);
             pathBox = new TextBox { Text = dest, Location = new Point(0, 162), Size = new Size(540, 28), BackColor = Theme.Panel,
-                ForeColor = Theme.Ink, BorderStyle = BorderStyle.FixedSingle, Font = Theme.F(10.5f) };
+                ForeColor = Theme.Ink, BorderStyle = BorderStyle.FixedSingle, Font = Theme.Font(10.5f) };
             pathBox.TextChanged += (s, e) => { dest = pathBox.Text.Trim(); CheckPath(); };
             body.Controls.Add(pathBox);
-            var go = new GoldButton("Browse ...", false) { Location = new Point(552, 157), Size = new Size(128, 36) };
-            go.Click += (s, e) =>
+            var browse = new GoldButton("Browse ...", false) { Location = new Point(552, 157), Size = new Size(128, 36) };
+            browse.Click += (s, e) =>
             {
                 using (var fb = new FolderBrowserDialog { Description = "Choose the folder for ZBZAI (a ZBZAI folder is created inside it)", ShowNewFolderButton = true })
                     if (fb.ShowDialog(this) == DialogResult.OK)
                         pathBox.Text = Path.GetFileName(fb.SelectedPath.TrimEnd('\\')).Equals("ZBZAI", StringComparison.OrdinalIgnoreCase) ? fb.SelectedPath : Path.Combine(fb.SelectedPath, "ZBZAI");
             };
-            body.Controls.Add(go);
-            pathNote = L("", 9, FontStyle.Regular, Theme.Ink3, 198, 22);
-            desktop = C("Desktop shortcut", true, 0, 230, 200);
-            startMenu = C("Start menu shortcut", true, 210, 230, 220);
-            launch = C("Start ZBZAI when setup finishes", true, 0, 262, 300);
+            body.Controls.Add(browse);
+            pathNote = AddLabel("", 9, FontStyle.Regular, Theme.Ink3, 198, 22);
+            desktop = AddCheckBox("Desktop shortcut", true, 0, 230, 200);
+            startMenu = AddCheckBox("Start menu shortcut", true, 210, 230, 220);
+            launch = AddCheckBox("Start ZBZAI when setup finishes", true, 0, 262, 300);
             CheckPath();
         }
         else if (page == 2)
         {
             next.Enabled = false; cancel.Enabled = false; next.Text = "Installing";
-            L(existing != null ? "Updating ZBZAI ..." : "Installing ZBZAI ...", 16, FontStyle.Bold, Theme.Ink, 0, 32);
-            L(dest, 9.5f, FontStyle.Regular, Theme.Ink3, 36, 22);
+            AddLabel(existing != null ? "Updating ZBZAI ..." : "Installing ZBZAI ...", 16, FontStyle.Bold, Theme.Ink, 0, 32);
+            AddLabel(dest, 9.5f, FontStyle.Regular, Theme.Ink3, 36, 22);
             bar = new GoldBar { Location = new Point(0, 92), Size = new Size(680, 14) };
             body.Controls.Add(bar);
-            status = L("Starting ...", 10, FontStyle.Regular, Theme.Ink2, 116, 44);
+            status = AddLabel("Starting ...", 10, FontStyle.Regular, Theme.Ink2, 116, 44);
             if (!Snapping)
                 Run(rep => Core.Install(dest, desktop == null || desktop.Checked, startMenu == null || startMenu.Checked, rep));
         }
@@ -228,17 +228,17 @@ class SetupForm : Form
             cancel.Visible = false;
             next.Text = failed ? "Close" : "Finish";
             if (failed) return;
-            L(existing != null ? "ZBZAI is updated" : "ZBZAI is ready", 20, FontStyle.Bold, Theme.Ink, 0, 40);
+            AddLabel(existing != null ? "ZBZAI is updated" : "ZBZAI is ready", 20, FontStyle.Bold, Theme.Ink, 0, 40);
             string info = existing != null
                 ? "Version " + Core.Version + " is installed, and everything ZBZAI learned is just as it was."
                 : "Find ZBZAI on your desktop and in the Start menu. When it starts, it shows the address everyone on your network can open, and your admin PIN.";
             if (Core.Migrated != null) info += "\n\nBrought over what your earlier ZBZAI learned, from " + Core.Migrated + ". That folder is untouched; delete it when you are happy.";
-            L(info, 10.5f, FontStyle.Regular, Theme.Ink2, 50, 110);
-            L("Installed in " + dest, 9, FontStyle.Regular, Theme.Ink3, 170, 22);
+            AddLabel(info, 10.5f, FontStyle.Regular, Theme.Ink2, 50, 110);
+            AddLabel("Installed in " + dest, 9, FontStyle.Regular, Theme.Ink3, 170, 22);
             // A fresh install reaches here through page 1, so launch normally already exists and
             // this checkbox is added only when it is null. Updates show no checkbox, but a launch
             // checkbox left over from an earlier page would still be honoured.
-            if (existing == null) launch = launch ?? C("Start ZBZAI now", true, 0, 200, 300);
+            if (existing == null) launch = launch ?? AddCheckBox("Start ZBZAI now", true, 0, 200, 300);
         }
     }
 
@@ -246,34 +246,34 @@ class SetupForm : Form
     {
         if (page == 0)
         {
-            L("Uninstall ZBZAI", 20, FontStyle.Bold, Theme.Ink, 0, 40);
-            L("This removes ZBZAI's program files, shortcuts and its entry in Apps.", 10.5f, FontStyle.Regular, Theme.Ink2, 48, 26);
-            keep = C("Keep what ZBZAI has learned (knowledge, chats, formats, coworkers, backups), so a later install picks it up again", true, 0, 92, 680);
+            AddLabel("Uninstall ZBZAI", 20, FontStyle.Bold, Theme.Ink, 0, 40);
+            AddLabel("This removes ZBZAI's program files, shortcuts and its entry in Apps.", 10.5f, FontStyle.Regular, Theme.Ink2, 48, 26);
+            keep = AddCheckBox("Keep what ZBZAI has learned (knowledge, chats, formats, coworkers, backups), so a later install picks it up again", true, 0, 92, 680);
             keep.Height = 48;
-            L("Folder: " + existing, 9, FontStyle.Regular, Theme.Ink3, 156, 22);
+            AddLabel("Folder: " + existing, 9, FontStyle.Regular, Theme.Ink3, 156, 22);
             next.Text = "Uninstall";
         }
         else if (page == 1)
         {
             next.Enabled = false; cancel.Enabled = false;
-            L("Removing ZBZAI ...", 16, FontStyle.Bold, Theme.Ink, 0, 32);
+            AddLabel("Removing ZBZAI ...", 16, FontStyle.Bold, Theme.Ink, 0, 32);
             bar = new GoldBar { Location = new Point(0, 70), Size = new Size(680, 14) };
             body.Controls.Add(bar);
-            status = L("Starting ...", 10, FontStyle.Regular, Theme.Ink2, 94, 44);
+            status = AddLabel("Starting ...", 10, FontStyle.Regular, Theme.Ink2, 94, 44);
             // The choice is read now, on the UI thread, before the background work starts.
-            bool k = keep.Checked;
-            if (!Snapping) Run(rep => Core.Uninstall(existing, k, rep));
+            bool keepData = keep.Checked;
+            if (!Snapping) Run(rep => Core.Uninstall(existing, keepData, rep));
         }
         else
         {
             cancel.Visible = false; next.Text = "Close";
             if (failed) return;
-            L("ZBZAI is removed", 20, FontStyle.Bold, Theme.Ink, 0, 40);
-            L(keep != null && keep.Checked
+            AddLabel("ZBZAI is removed", 20, FontStyle.Bold, Theme.Ink, 0, 40);
+            AddLabel(keep != null && keep.Checked
                 ? "What ZBZAI learned is kept in " + Path.Combine(existing, "data") + ". Install ZBZAI again any time and it picks it up."
                 : "ZBZAI and everything it learned are removed.",
                 10.5f, FontStyle.Regular, Theme.Ink2, 50, 70);
-            L("Thank you for using ZBZAI™ by PridaRo.", 10.5f, FontStyle.Regular, Theme.Gold, 130, 26);
+            AddLabel("Thank you for using ZBZAI™ by PridaRo.", 10.5f, FontStyle.Regular, Theme.Gold, 130, 26);
         }
     }
 
@@ -325,7 +325,7 @@ class SetupForm : Form
         var f = new Form { Text = "ZBZAI licence", ClientSize = new Size(560, 420), StartPosition = FormStartPosition.CenterParent,
             BackColor = Theme.Bg, FormBorderStyle = FormBorderStyle.FixedDialog, MaximizeBox = false, MinimizeBox = false, Icon = Icon };
         var tb = new TextBox { Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical, Text = Core.ReadLicense().Replace("\r\n", "\n").Replace("\n", "\r\n"),
-            Location = new Point(16, 16), Size = new Size(528, 340), BackColor = Theme.Panel, ForeColor = Theme.Ink, BorderStyle = BorderStyle.None, Font = Theme.F(10) };
+            Location = new Point(16, 16), Size = new Size(528, 340), BackColor = Theme.Panel, ForeColor = Theme.Ink, BorderStyle = BorderStyle.None, Font = Theme.Font(10) };
         var b = new GoldButton("OK", true) { Location = new Point(412, 368) };
         b.Click += (s, e) => f.Close();
         f.Controls.Add(tb); f.Controls.Add(b);
@@ -357,9 +357,9 @@ class SetupForm : Form
                 working = false; cancel.Enabled = true;
                 // On failure the page after the running one is still shown, but it returns early
                 // when failed is set, so only the error labels added here fill it.
-                if (err != null) { failed = true; Show(page + 1); L("Something went wrong", 20, FontStyle.Bold, Theme.Bad, 0, 40);
-                    L(err + "\n\nNothing ZBZAI learned was touched. Close any ZBZAI window and run setup again, or choose another folder.", 10.5f, FontStyle.Regular, Theme.Ink2, 50, 140); }
-                else Show(page + 1);
+                if (err != null) { failed = true; ShowPage(page + 1); AddLabel("Something went wrong", 20, FontStyle.Bold, Theme.Bad, 0, 40);
+                    AddLabel(err + "\n\nNothing ZBZAI learned was touched. Close any ZBZAI window and run setup again, or choose another folder.", 10.5f, FontStyle.Regular, Theme.Ink2, 50, 140); }
+                else ShowPage(page + 1);
             }));
         }) { IsBackground = true }.Start();
     }
@@ -385,11 +385,11 @@ class SetupForm : Form
         }
         // On an update or repair the location page is skipped and the install runs straight into
         // the existing folder, so the path checks never run for it.
-        if (!uninstall && page == 0 && existing != null) { Show(2); return; }
+        if (!uninstall && page == 0 && existing != null) { ShowPage(2); return; }
         // This write test runs only when Next is pressed on the location page. CheckPath runs on
         // every keystroke and checks only the path form and the free space, not write access.
         if (!uninstall && page == 1) { string err; if (!Core.CanWrite(dest, out err)) { pathNote.Text = err; pathNote.ForeColor = Theme.Bad; return; } }
-        Show(page + 1);
+        ShowPage(page + 1);
     }
 
     protected override void OnFormClosing(FormClosingEventArgs e)

@@ -15,8 +15,8 @@ static class Theme
     public static readonly Color GoldDeep = Color.FromArgb(166, 124, 44);
     public static readonly Color Bad = Color.FromArgb(236, 98, 90);
 
-    public static Font F(float size) { return F(size, FontStyle.Regular); }
-    public static Font F(float size, FontStyle style) { return new Font("Segoe UI", size, style); }
+    public static Font Font(float size) { return Font(size, FontStyle.Regular); }
+    public static Font Font(float size, FontStyle style) { return new Font("Segoe UI", size, style); }
 
     // Light at the top, deep at the bottom, like polished gold; the caller disposes it.
     public static Brush GoldBrush(RectangleF r)
